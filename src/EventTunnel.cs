@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+
+public static class EventTunnel<K, V>
+{
+	private static Dictionary<K, Action<V>> Map = null;
+
+	public static void Send(K key, V param)
+	{
+		Action<V> a;
+		if (Map != null && Map.TryGetValue(key, out a))
+		{
+			a(param);
+		}
+	}
+
+	public static void Regist(K key, Action<V> receiver)
+	{
+		if (Map == null)
+		{
+			Map = new Dictionary<K, Action<V>>();
+		}
+		Map.Add(key, receiver);
+	}
+
+	public static bool Unregist(K key)
+	{
+		if (Map == null)
+		{
+			return false;
+		}
+
+		bool b = Map.Remove(key);
+		if (Map.Count == 0)
+		{
+			Map = null;
+		}
+		return b;
+	}
+
+	public static void UnregistAll(K key, Action<object>[] values)
+	{
+		if (Map == null)
+		{
+			return;
+		}
+		
+		Map.Clear();
+		Map = null;
+	}
+}

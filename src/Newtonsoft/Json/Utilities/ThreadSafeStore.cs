@@ -1,0 +1,67 @@
+/*
+ * Lazily caches one value per key, computed by the creator passed to the constructor. Get reads
+ * without locking, and a miss goes to AddValue. AddValue publishes the new entry under the lock by
+ * swapping in a copied dictionary.
+ */
+using System;
+using System.Collections.Generic;
+
+namespace Newtonsoft.Json.Utilities
+{
+	internal class ThreadSafeStore<TKey, TValue>
+	{
+		private Dictionary<TKey, TValue> _store;
+		private readonly object _lock = new object();
+		private readonly Func<TKey, TValue> _creator;
+		
+		public ThreadSafeStore(Func<TKey, TValue> creator)
+		{
+			if (creator == null)
+				throw new ArgumentNullException("creator");
+
+			_creator = creator;
+		}
+
+		public TValue Get(TKey key)
+		{
+			if (_store == null)
+				return AddValue(key);
+
+			TValue value;
+			if (!_store.TryGetValue(key, out value))
+				return AddValue(key);
+
+			return value;
+		}
+
+		private TValue AddValue(TKey key)
+		{
+			// The creator runs outside the lock, so two threads missing the same key can both call
+			// it; only the first stored value is kept and returned.
+			TValue value = _creator(key);
+
+			lock (_lock) 
+			{
+				if (_store == null) 
+				{
+					_store = new Dictionary<TKey, TValue>();
+					_store[key] = value;
+				}
+				else 
+				{
+					// double check locking
+					TValue checkValue;
+					if (_store.TryGetValue(key, out checkValue)) 
+						return checkValue;
+
+					Dictionary<TKey, TValue> newStore = new Dictionary<TKey, TValue>(_store);
+					newStore[key] = value;
+
+					_store = newStore;
+				}
+
+				return value;
+			}
+		}
+	}
+}
