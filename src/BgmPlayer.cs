@@ -106,6 +106,7 @@ public static class BgmPlayer
 				if (!streaming)
 				{
 					data.pcmPlayId = r;
+					data.pcmUniqueKey = MiniAudioCS.mina_get_unique_key(data.pcmPlayId);
 				}
 				return data.audio;
 			}
