@@ -5,6 +5,7 @@
  * exposed for the part in use.
  */
 using UnityEngine;
+using System.Collections.Generic;
 
 using UIBatchSpritable  = UIBatchSprite.IBatchSpritable;
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 public class UIFrameAnimationGauge : MonoBehaviour
 {

@@ -171,7 +171,7 @@ public static class UIWidgetExtension {
 					ver			= UriQuery.ExtractQueryText(url);
 				// The download path becomes a TexturePath through the implicit conversion, so it
 				// has no default texture.
-				return tex.SetTexture((new WWWFile.DownloadPath(url, ver, ver, false)), isMakePixelPerfect, isAutoVisible, callback);
+				return tex.SetTexture((new WWWFile.DownloadPath(url, filePath, ver, false)), isMakePixelPerfect, isAutoVisible, callback);
 			}
 		}
 		return null;
