@@ -28,16 +28,13 @@ public class UIWidgetListSorter : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Extent of the widgets along the list's axis.
+	/// Extent of the widgets along the list's axis, laying them out anew.
 	/// </summary>
 	public float Length
 	{
 		get
 		{
-			if (null == mWidgets)
-			{
-				Sort();
-			}
+			Sort();
 			return mLength;
 		}
 	}

@@ -64,13 +64,11 @@ namespace UnityEngine
 
 	public partial class Texture2D : Texture
 	{
-		public TextureFormat format { get; private set; }
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			this.width = width;
 			this.height = height;
-			this.format = format;
 		}
 		/// <summary>Takes the image's size from a PNG header; false (and a red 8x8 image, as the engine does) otherwise.</summary>
 		public bool LoadImage(byte[] data)
@@ -97,7 +95,6 @@ namespace UnityEngine
 		public Shader shader { get; set; }
 		public Texture mainTexture { get; set; }
 		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : string.Empty; }
-		public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; name = source.name; }
 	}
 
 	public partial class Font : Object
