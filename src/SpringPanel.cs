@@ -36,10 +36,10 @@ public class SpringPanel : IgnoreTimeScale
         this.simulate = NGUIMath.SpringLerp(simulate, target, strength, delta);
 		Vector3 distance = this.simulate - pos;
 		const float slow = 0.55f;
-		// Steps under 0.55 are lengthened to 0.55 so the slow tail of the spring still ends.
+		// Steps under 0.55 are lengthened to 0.55, never past the target, so the slow tail of the spring still ends.
 		if (slow > distance.magnitude)
 		{
-			this.simulate = pos + distance.normalized * slow;
+			this.simulate = pos + distance.normalized * Mathf.Min(slow, (target - pos).magnitude);
 		}
 		if (mThreshold >= (this.simulate - target).magnitude)
 		{

@@ -85,7 +85,7 @@ public class UIDraggableCircularPanel : IgnoreTimeScale
 
     public static int FloatToInt(float val)
     {
-        return (int)(val * 10.0f + 0.5f) / 10;
+        return Mathf.FloorToInt(Mathf.Floor(val * 10.0f + 0.5f) / 10.0f);
     }
     public float ViewSizeHalf { get; protected set; }
     public float ItemSizeHalf { get; protected set; }
@@ -884,7 +884,7 @@ public class UIDraggableCircularPanel : IgnoreTimeScale
                 else
                 {
                     IsDragHold = false;
-                    offset.x = Mathf.Max(w.x - DragHoldDistance, 0) / p;
+                    offset.x = (0 < w.x ? Mathf.Max(w.x - DragHoldDistance, 0) : Mathf.Min(w.x + DragHoldDistance, 0)) / p;
                 }
             }
             DragHitPos = currentPos;

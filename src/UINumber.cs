@@ -5,7 +5,7 @@ public class UINumber : UnityEngine.MonoBehaviour
 {
 	public static uint CalcDigitCount(int value)
 	{
-		return (uint)(value == 0 ? 1 : (uint)(UnityEngine.Mathf.Log10(value) + 1.0f));
+		return (uint)(value == 0 ? 1 : (uint)(System.Math.Log10(value) + 1.0));
 	}
 	public UnityEngine.GameObject gameObjectCache;
 	public UnityEngine.Transform transformCache;
@@ -70,7 +70,7 @@ public class UINumber : UnityEngine.MonoBehaviour
 		{
 			ValueLength = NumberSprites.Count;
 
-			ValueBuff = (uint)9;
+			ValueBuff = (uint)0;
 			
 			for (int i = 0; i < NumberSprites.Count; i++)
 			{

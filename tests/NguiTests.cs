@@ -47,6 +47,11 @@ public class NguiTests : IDisposable
 		Host.Frame(60);
 		Assert.Equal(new Vector3(210.25f, -21, 0), panel.transform.localPosition);
 		Assert.Equal(-210.25f, panel.clipRange.x, 3);
+		// A short spring's lengthened slow steps stop on the target instead of passing it.
+		SpringPanel.Begin(panel.gameObject, new Vector3(218.25f, -21, 0), 10f, false);
+		Host.Frame(60);
+		Assert.False(sp.enabled);
+		Assert.Equal(new Vector3(218.25f, -21, 0), panel.transform.localPosition);
 	}
 
 	static UIBatchSpriteSorter Sorter(UIAtlas atlas, out GameObject go)
@@ -177,6 +182,7 @@ public class NguiTests : IDisposable
 		Assert.Equal("5", items[0].name);
 		Assert.Equal(351f, items[0].transform.localPosition.x);
 		Assert.Equal(51f, items[2].transform.localPosition.x);
+		Assert.Equal(-49f, items[1].transform.localPosition.x);
 		UICamera.Release(new Vector2(330, 320));
 		Host.Frame(60);
 		Assert.False(list.IsMoving);
@@ -243,7 +249,7 @@ public class NguiTests : IDisposable
 		UICamera.Press(items[2], new Vector2(480, 320));
 		UICamera.Drag(new Vector2(490, 320));
 		UICamera.Drag(new Vector2(570, 320));
-		Assert.Equal(620f, list.CurrentScrollPosition, 2);
+		Assert.Equal(611f, list.CurrentScrollPosition, 2);
 		UICamera.Release(new Vector2(570, 320));
 		Host.Frame(60);
 		Assert.Equal(600f, list.CurrentScrollPosition);
@@ -472,6 +478,8 @@ public class NguiTests : IDisposable
 		n.FillZero = 0;
 		n.Value = 5000;
 		Assert.Equal(new[] { "9", "9", "9" }, Names(d));
+		Assert.Equal(999u, n.Value);
+		Assert.Equal(7u, UINumber.CalcDigitCount(9999999));
 		var t = Digits<UINumberTexture, UITexture>(2, out d);
 		var cache = new System.Collections.Generic.FastArray<Texture2D>(10);
 		for (int i = 0; i < 10; ++i) cache.Add(new Texture2D(8, 8));
