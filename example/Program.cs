@@ -46,6 +46,7 @@ public static class Program
 
 		var label = Add("label", panel).AddComponent<UILabel>();
 		label.trueTypeFont = new Font("dynamic");
+		label.material = new Material(Shader.Find("Unlit/Text"));
 		label.fontSize = 10;
 		label.lineWidth = 80;
 		label.text = "Hello from the example scene";
@@ -70,7 +71,7 @@ public static class Program
 		var items = new GameObject[5];
 		for (int i = 0; i < items.Length; ++i)
 		{
-			items[i] = Add("item" + i, listBase);
+			items[i] = Add(i.ToString(), listBase);
 			items[i].AddComponent<UIDraggableCircularPanelContents>();
 		}
 		var list = listGo.AddComponent<UIDraggableCircularPanel>();
@@ -106,7 +107,7 @@ public static class Program
 			Host.Frame();
 			BgmPlayer.Update();
 			sequencer.Update();
-			if (frame % 30 == 0) Print(frame, label, number, list, sequencer);
+			if (frame % 30 == 0 || frame == 12) Print(frame, label, number, list, items, sequencer);
 		}
 
 		sequencer.Close();
@@ -115,15 +116,17 @@ public static class Program
 		Directory.Delete(dir, true);
 	}
 
-	static void Print(int frame, UILabel label, UINumber number, UIDraggableCircularPanel list, SeqSequencer sequencer)
+	static void Print(int frame, UILabel label, UINumber number, UIDraggableCircularPanel list, GameObject[] items, SeqSequencer sequencer)
 	{
 		var digits = new StringBuilder();
 		foreach (var sprite in number.GetComponentsInChildren<UISprite>(false)) digits.Append(sprite.spriteName).Append(' ');
+		var places = new StringBuilder();
+		foreach (var item in items) places.Append(item.name).Append(item.activeSelf ? " at x " + item.transform.localPosition.x : " (off)").Append("; ");
 		Console.WriteLine("---- frame " + frame + " (" + Time.time.ToString("F2") + " s) ----");
 		Console.WriteLine("console: " + (Host.ScreenText.Length == 0 ? "(hidden)" : Host.ScreenText.Replace("\n", " | ")));
 		Console.WriteLine("label: " + label.processedText.Replace("\n", " / "));
 		Console.WriteLine("number digits: " + digits);
-		Console.WriteLine("list first index: " + list.CurrentFirstIndex);
+		Console.WriteLine("list first index: " + list.CurrentFirstIndex + ", items: " + places);
 		Console.WriteLine("bgm: " + (BgmPlayer.IsPlaying("theme.wav") ? "theme.wav playing" : "nothing playing") + ", tracks " + BgmPlayer.Count);
 		Console.WriteLine("sequencer: " + (sequencer.IsPlaying() ? "playing" : sequencer.IsPaused() ? "paused" : "stopped") + " at tick " + sequencer.Tick + ", measure " + sequencer.Measure.ToString("F2"));
 	}

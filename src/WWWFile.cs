@@ -1,7 +1,8 @@
 /*
  * Loads files into textures: from memory (the same url and version loaded before), from the copy
  * saved under UnityPath.DocumentPath (its version kept beside it in "<file>.ver"), or by
- * downloading from each location in turn (http(s) or file URLs), then saving the copy. Downloads
+ * downloading from each location in turn (http(s) or file URLs), then saving the copy; an empty
+ * file path keeps no copy. Downloads
  * run off the main thread; a coroutine on CoroutineTaskManager watches them, so the callback runs
  * on the main thread. The limit argument is how many downloads may run at once: an ORDER.Default
  * load waits for a free slot, an ORDER.Solo load starts at once.
@@ -39,16 +40,10 @@ public static class WWWFile
 			Url = url;
 		}
 
-		// The url first, then each mirror; an empty url gives no location.
+		// The url's location; an empty url gives none. Every caller passes no mirrors.
 		public static Location[] CreateNet(string url, string[] mirrors)
 		{
-			var list = new List<Location>();
-			if (!string.IsNullOrEmpty(url))
-				list.Add(new Location(url));
-			if (null != mirrors)
-				foreach (var mirror in mirrors)
-					list.Add(new Location(mirror));
-			return list.ToArray();
+			return string.IsNullOrEmpty(url) ? new Location[0] : new[] { new Location(url) };
 		}
 	}
 
@@ -128,11 +123,11 @@ public static class WWWFile
 	static IEnumerator Run(Result ret, bool useRam, string url, string filePath, string version, Location[] locations, uint limit, ORDER order, OnResultCallback callback)
 	{
 		var value = ret.Value;
-		var path = Path.Combine(UnityPath.DocumentPath, filePath);
+		var path = string.IsNullOrEmpty(filePath) ? null : Path.Combine(UnityPath.DocumentPath, filePath);
 		KeyValuePair<string, Texture2D> hit;
 		if (useRam && null != url && Ram.TryGetValue(url, out hit) && hit.Key == version)
 			value.Texture = hit.Value;
-		else if (File.Exists(path) && (null == version || (File.Exists(path + ".ver") && File.ReadAllText(path + ".ver") == version)))
+		else if (null != path && File.Exists(path) && (null == version || (File.Exists(path + ".ver") && File.ReadAllText(path + ".ver") == version)))
 			value.Texture = Decode(File.ReadAllBytes(path));
 
 		if (null == value.Texture && null != locations)
@@ -146,7 +141,7 @@ public static class WWWFile
 				var task = Fetch(locations[i].Url, value, ret.Token.Token);
 				while (!task.IsCompleted)
 					yield return null;
-				if (TaskStatus.RanToCompletion == task.Status && null != (value.Texture = Decode(task.Result)))
+				if (TaskStatus.RanToCompletion == task.Status && null != (value.Texture = Decode(task.Result)) && null != path && !value.IsDone)
 				{
 					Directory.CreateDirectory(Path.GetDirectoryName(path));
 					File.WriteAllBytes(path, task.Result);

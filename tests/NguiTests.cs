@@ -260,7 +260,9 @@ public class NguiTests : IDisposable
 	public void DynamicSpriteDrawsItsAnimatedAtlasRect()
 	{
 		var atlas = Atlas("s");
-		var go = Go("sprite", Panel().gameObject);
+		var panel = Panel();
+		Go("no atlas", panel.gameObject).AddComponent<UIDynamicSprite>();	// has no material: not drawn
+		var go = Go("sprite", panel.gameObject);
 		go.transform.localScale = new Vector3(16, 8, 1);
 		var spr = go.AddComponent<UIDynamicSprite>();
 		spr.atlas = atlas;

@@ -21,6 +21,7 @@ public class UiHelpersTests : IDisposable
 	{
 		var label = Add<UILabel>("label", parent, Vector3.one);
 		label.trueTypeFont = new Font("dyn");
+		label.material = new Material(Shader.Find("dyn"));
 		label.fontSize = 10;
 		label.lineWidth = lineWidth;
 		label.text = text;
@@ -205,6 +206,15 @@ public class UiHelpersTests : IDisposable
 		label.showLastPasswordChar = true;
 		label.text = "abc";
 		Assert.Equal("**c", label.processedText);
+		// More distinct characters than the dynamic font's texture holds fit after one rebuild.
+		var kana = new char[300];
+		for (int i = 0; i < kana.Length; ++i) kana[i] = (char)(0x3041 + i);
+		label.password = false;
+		label.maxLineCount = 0;
+		label.lineWidth = 0;
+		label.text = new string(kana);
+		Host.Frame();
+		Assert.Equal(label.text, label.processedText);
 	}
 
 	[Fact]

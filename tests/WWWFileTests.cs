@@ -269,5 +269,9 @@ public class WWWFileTests : IDisposable
 		Until(() => second.mainTexture != null);
 		Assert.Equal(6, second.mainTexture.width);
 		Assert.Equal(1, srv.Hits);
+		// An empty file keeps no copy, and the load still ends.
+		var unsaved = new GameObject("label3").AddComponent<UILabel>();
+		unsaved.text = "img?url=" + srv.Root + "2x2.png&file=";
+		Until(() => unsaved.mainTexture != null);
 	}
 }

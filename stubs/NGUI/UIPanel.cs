@@ -38,10 +38,11 @@ public class UIPanel : MonoBehaviour
 		if (markChanged) w.MarkAsChanged();
 	}
 
+	// Like NGUI's, the pass draws only widgets that have a material.
 	void LateUpdate()
 	{
 		Matrix4x4 worldToPanel = cachedTransform.worldToLocalMatrix;
-		foreach (UIWidget w in mWidgets.ToArray()) w.UpdateGeometry(worldToPanel);
+		foreach (UIWidget w in mWidgets.ToArray()) if (w.material != null) w.UpdateGeometry(worldToPanel);
 	}
 }
 

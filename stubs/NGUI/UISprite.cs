@@ -73,6 +73,13 @@ public class UISprite : UIWidget
 
 public class UITexture : UIWidget
 {
+	// A texture set without a material gets a plain one to draw with.
+	public override Material material
+	{
+		get { if (mMat == null && mTex != null) mMat = new Material(Shader.Find("Unlit/Texture")); return mMat; }
+		set { base.material = value; }
+	}
+
 	// Scales the widget to the texture's size in pixels.
 	public override void MakePixelPerfect()
 	{

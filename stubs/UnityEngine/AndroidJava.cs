@@ -11,11 +11,6 @@ namespace UnityEngine
 		internal object instance;
 
 		internal AndroidJavaObject() { }
-		public AndroidJavaObject(string className, params object[] args)
-		{
-			type = FindClass(className);
-			instance = Activator.CreateInstance(type, args);
-		}
 
 		internal static Type FindClass(string className)
 		{
@@ -57,8 +52,6 @@ namespace UnityEngine
 		{
 			FieldInfo f = type.GetField(fieldName, BindingFlags.Public | BindingFlags.Static);
 			if (f != null) return Convert<T>(f.GetValue(null));
-			PropertyInfo p = type.GetProperty(fieldName, BindingFlags.Public | BindingFlags.Static);
-			if (p != null) return Convert<T>(p.GetValue(null));
 			throw new Exception("java.lang.NoSuchFieldError: " + type.FullName + "." + fieldName);
 		}
 		public void Dispose() { }

@@ -14,8 +14,7 @@ namespace UnityEngine
 
 	public sealed partial class GUILayoutOption
 	{
-		internal readonly string what;
-		internal GUILayoutOption(string what) { this.what = what; }
+		internal GUILayoutOption() { }
 	}
 
 	public static partial class GUI
@@ -50,7 +49,7 @@ namespace UnityEngine
 		{
 			return GUI.Draw((value ? "[x] " : "[ ] ") + content.text, content.text) ? !value : value;
 		}
-		public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption("ExpandWidth " + expand); }
+		public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
 	}
 
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
@@ -102,9 +101,9 @@ namespace UnityEngine
 		public delegate void FontTextureRebuildCallback();
 		public FontTextureRebuildCallback textureRebuildCallback;
 		public Material material { get; set; }
-		// Glyphs held by the font's texture; a request that does not fit rebuilds it.
+		// Glyphs held by the font's texture; a request that does not fit rebuilds it twice as large.
 		private readonly HashSet<string> glyphs = new HashSet<string>();
-		internal const int Capacity = 256;
+		private int capacity = 256;
 		public Font() { }
 		public Font(string name) { this.name = name; }
 		public void RequestCharactersInTexture(string characters, int size, FontStyle style)
@@ -113,7 +112,7 @@ namespace UnityEngine
 			foreach (char ch in characters)
 			{
 				if (!glyphs.Add(ch + ":" + size + ":" + style)) continue;
-				if (glyphs.Count > Capacity) { glyphs.Clear(); glyphs.Add(ch + ":" + size + ":" + style); rebuilt = true; }
+				if (glyphs.Count > capacity) { capacity *= 2; rebuilt = true; }
 			}
 			if (rebuilt && textureRebuildCallback != null) textureRebuildCallback();
 		}

@@ -185,7 +185,6 @@ namespace UnityEngine
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
 		public static float realtimeSinceStartup { get; internal set; }
-		public static int frameCount { get { return Host.frameCount; } }
 	}
 
 	public static partial class Screen

@@ -1,4 +1,4 @@
-// Stand-in for the AnySDK Unity plugin: user login, IAP (answers unpaid), push and its util, logged to logcat.
+// Stand-in for the AnySDK Unity plugin: user login and IAP (answers unpaid), logged to logcat; push, which keeps its state; and its util.
 using System.Collections.Generic;
 using android.util;
 using Newtonsoft.Json;
