@@ -13,10 +13,11 @@ public class BgmPlayerTests : IDisposable
 		Host.FrameStep = 0.25f;
 		BgmPlayer.Destroy();
 		Directory.CreateDirectory(dir);
-		foreach (var name in new[] { "a.wav", "b.wav", "c.wav" })
+		foreach (var name in new[] { "a.wav", "b.wav" })
 		{
-			Wav(name, 1000);	// 1 s of 8-bit mono at 1 kHz
+			Wav(name, 1000, 1);	// 1 s of 8-bit mono at 1 kHz
 		}
+		Wav("c.wav", 1500, 2);	// 1.5 s of 16-bit mono at 1 kHz
 		BgmPlayer.Create(dir);
 	}
 
@@ -26,13 +27,14 @@ public class BgmPlayerTests : IDisposable
 		Directory.Delete(dir, true);
 	}
 
-	void Wav(string name, int samples)
+	void Wav(string name, int samples, short bytesPerSample)
 	{
+		int size = samples * bytesPerSample;
 		using (var w = new BinaryWriter(File.Create(Path.Combine(dir, name))))
 		{
-			w.Write("RIFF".ToCharArray()); w.Write(36 + samples); w.Write("WAVEfmt ".ToCharArray());
-			w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(1000); w.Write(1000); w.Write((short)1); w.Write((short)8);
-			w.Write("data".ToCharArray()); w.Write(samples); w.Write(new byte[samples]);
+			w.Write("RIFF".ToCharArray()); w.Write(36 + size); w.Write("WAVEfmt ".ToCharArray());
+			w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(1000); w.Write(1000 * bytesPerSample); w.Write(bytesPerSample); w.Write((short)(8 * bytesPerSample));
+			w.Write("data".ToCharArray()); w.Write(size); w.Write(new byte[size]);
 		}
 	}
 
@@ -72,6 +74,7 @@ public class BgmPlayerTests : IDisposable
 	{
 		BgmPlayer.Play("a.wav", false, 1, streaming);
 		BgmPlayer.Play("b.wav", true, 1, streaming);
+		BgmPlayer.Play("c.wav", false, 1, streaming);
 		Host.Frame(2);
 		BgmPlayer.PauseAll();
 		Host.Frame(8);
@@ -85,6 +88,10 @@ public class BgmPlayerTests : IDisposable
 		BgmPlayer.Update();
 		Assert.False(BgmPlayer.IsPlaying("a.wav"));
 		Assert.True(BgmPlayer.IsPlaying("b.wav"));
+		Assert.True(BgmPlayer.IsPlaying("c.wav"));
+		Host.Frame(1);
+		BgmPlayer.Update();
+		Assert.False(BgmPlayer.IsPlaying("c.wav"));
 	}
 
 	[Fact]

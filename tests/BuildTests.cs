@@ -72,20 +72,24 @@ public class BuildTests : IDisposable
 	public void CoroutineTaskManagerRunsAndStopsTasks()
 	{
 		var ticks = new List<int>();
+		var other = new List<int>();
 		Assert.Null(CoroutineTaskManager.AddTask(Count(ticks)));
 		var go = new GameObject("tasks");
 		go.AddComponent<CoroutineTaskManager>();
 		var one = CoroutineTaskManager.AddTask(Count(ticks));
+		CoroutineTaskManager.AddTask(Count(other));
 		Host.Frame(2);
 		Assert.Equal(new[] { 0, 1, 2 }, ticks);
 		CoroutineTaskManager.RemoveTask(one);
 		Host.Frame();
 		Assert.Equal(3, ticks.Count);
+		Assert.Equal(4, other.Count);
 		CoroutineTaskManager.AddTask(Count(ticks));
 		CoroutineTaskManager.AddTask(Count(ticks));
 		CoroutineTaskManager.ClearTasks();
 		Host.Frame();
 		Assert.Equal(5, ticks.Count);
+		Assert.Equal(4, other.Count);
 		go.SetActive(false);
 		Assert.Null(CoroutineTaskManager.AddTask(Count(ticks)));
 		Object.Destroy(go);
@@ -172,9 +176,12 @@ public class BuildTests : IDisposable
 	[Fact]
 	public void UnityPathGivesTheEngineFolders()
 	{
-		Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "doc-test");
+		string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unitypath-" + Guid.NewGuid().ToString("N"));
+		Application.persistentDataPath = System.IO.Path.Combine(dir, "doc");
+		Application.temporaryCachePath = System.IO.Path.Combine(dir, "tmp");
 		Assert.Equal(Application.persistentDataPath, UnityPath.DocumentPath);
-		Assert.True(System.IO.Directory.Exists(UnityPath.TempPath));
+		Assert.Equal(Application.temporaryCachePath, UnityPath.TempPath);
+		System.IO.Directory.Delete(dir, true);
 	}
 
 	[Fact]
@@ -204,6 +211,9 @@ public class BuildTests : IDisposable
 	public void FollowerCopiesTheTargetsLocalPosition()
 	{
 		var target = new GameObject("target");
+		var parent = new GameObject("parent");
+		parent.transform.localPosition = new Vector3(10, 0, 0);
+		target.transform.parent = parent.transform;
 		var follower = new GameObject("follower").AddComponent<UIFollower>();
 		follower.target = target;
 		target.transform.localPosition = new Vector3(3, 4, 5);

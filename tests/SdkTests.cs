@@ -101,6 +101,9 @@ public class SdkTests
 			"Tool: callPhone 10086", "Tool: showWebView http://localhost/", "User: baiduPause", "Tool: setShare 1|4|a|b" }, Log.Lines);
 		ToolUtils.ChannelId = "000001";
 		Assert.False(PluginBridge.isOpe());
+		ToolUtils.SIMType = "";
+		ToolUtils.Version = "1.0";
+		ToolUtils.SMSIsNull = false;
 	}
 
 	[Fact]
@@ -163,8 +166,10 @@ public class SdkTests
 		Assert.Equal(new[] { "kim" }, sdk.Aliases);
 		Assert.Equal(new[] { "b" }, sdk.Tags);
 		push.delAlias("kim");
+		push.delTags(new List<string> { "b" });
 		push.closePush();
 		Assert.False(sdk.Started);
 		Assert.Empty(sdk.Aliases);
+		Assert.Empty(sdk.Tags);
 	}
 }

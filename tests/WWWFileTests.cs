@@ -150,8 +150,9 @@ public class WWWFileTests : IDisposable
 	{
 		var tex = NewTexture();
 		bool? ok = null;
-		tex.SetTextureWithQuery("img?url=" + srv.Root + "4x2.png&file=img/a.png&ver=3", false, true, r => ok = r);
+		tex.SetTextureWithQuery("img?url=" + srv.Root + "slow/4x2.png&file=img/a.png&ver=3", false, true, r => ok = r);
 		Assert.False(tex.enabled);
+		srv.Gate.Set();
 		Until(() => ok != null);
 		Assert.True(ok.Value && tex.enabled);
 		Assert.Equal(4, tex.mainTexture.width);
@@ -161,10 +162,17 @@ public class WWWFileTests : IDisposable
 
 		var again = NewTexture();
 		ok = null;
-		again.SetTextureWithQuery("img?url=" + srv.Root + "4x2.png&file=img/a.png&ver=3", false, true, r => ok = r);
+		again.SetTextureWithQuery("img?url=" + srv.Root + "slow/4x2.png&file=img/a.png&ver=3", false, true, r => ok = r);
 		Until(() => ok != null);
 		Assert.Same(tex.mainTexture, again.mainTexture);
 		Assert.Equal(1, srv.Hits);
+
+		// Widgets 100 and 60 wide with 20 between, centre pivots: the run is -90..90.
+		again.cachedTransform.localScale = new Vector3(100, 1, 1);
+		var right = NewTexture();
+		right.cachedTransform.localScale = new Vector3(60, 1, 1);
+		var c = UIWidgetExtension.CalculateCenterLeftRight(again, right, 20f);
+		Assert.Equal(new[] { -40f, 60f }, new[] { c.posA, c.posB });
 	}
 
 	[Fact]
@@ -229,7 +237,13 @@ public class WWWFileTests : IDisposable
 		Assert.Equal(0.5f, wait.Progress);
 		Assert.Equal(0, calls);
 
+		// Paused, it counts nothing even when the last download is done.
+		wait.IsPaused = true;
 		srv.Gate.Set();
+		Settle();
+		Assert.Equal(1, wait.DoneCount);
+		Assert.Equal(0, calls);
+		wait.IsPaused = false;
 		Until(() => calls > 0);
 		Settle();
 		Assert.Equal(1, calls);
