@@ -2,10 +2,9 @@
  * Loads files into textures: from memory (the same url and version loaded before), from the copy
  * saved under UnityPath.DocumentPath (its version kept beside it in "<file>.ver"), or by
  * downloading from each location in turn (http(s) or file URLs), then saving the copy; an empty
- * file path keeps no copy. Downloads
- * run off the main thread; a coroutine on CoroutineTaskManager watches them, so the callback runs
- * on the main thread. The limit argument is how many downloads may run at once: an ORDER.Default
- * load waits for a free slot, an ORDER.Solo load starts at once.
+ * file path keeps no copy. Downloads run off the main thread; a coroutine on CoroutineTaskManager
+ * watches them, so the callback runs on the main thread. The limit argument is how many downloads
+ * may run at once: an ORDER.Default load waits for a free slot, an ORDER.Solo load starts at once.
  */
 using System;
 using System.Collections;
