@@ -216,23 +216,20 @@ namespace UnityEngine
 		public Transform parent
 		{
 			get { return mParent; }
-			set { SetParent(value, true); }
-		}
-		public void SetParent(Transform p, bool worldPositionStays)
-		{
-			Vector3 pos = position, scale = lossyScale;
-			Quaternion rot = rotation;
-			if (mParent != null) mParent.children.Remove(this);
-			mParent = p;
-			if (p != null) p.children.Add(this);
-			if (worldPositionStays)
+			// Like Unity's, a new parent keeps the world position, rotation and scale.
+			set
 			{
+				Vector3 pos = position, scale = lossyScale;
+				Quaternion rot = rotation;
+				if (mParent != null) mParent.children.Remove(this);
+				mParent = value;
+				if (value != null) value.children.Add(this);
 				position = pos;
 				rotation = rot;
-				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
+				Vector3 ps = value == null ? Vector3.one : value.lossyScale;
 				localScale = new Vector3(ps.x == 0f ? scale.x : scale.x / ps.x, ps.y == 0f ? scale.y : scale.y / ps.y, ps.z == 0f ? scale.z : scale.z / ps.z);
+				gameObject.RefreshTree();
 			}
-			gameObject.RefreshTree();
 		}
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
