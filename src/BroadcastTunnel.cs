@@ -10,9 +10,10 @@ public static class BroadcastTunnel<K, V>
 		List<Action<V>> list;
 		if (Map != null && Map.TryGetValue(key, out list))
 		{
-			for (int i = 0, n = list.Count; i < n; ++i)
+			Action<V>[] receivers = list.ToArray();
+			for (int i = 0, n = receivers.Length; i < n; ++i)
 			{
-				list[i](param);
+				receivers[i](param);
 			}
 		}
 	}

@@ -51,9 +51,9 @@ public class   UIBatchPolySprite : UIBatchSprite
         }
         public Vector2      GetUV(int idx)
         {
-            // Texture coordinates repeat every four indices, so with UVCapacity 1 every quad
-            // reuses the same four; index 6 reads uv[2].
-            return uv[idx % 4];
+            // Texture coordinates repeat every UVCapacity * 4 indices, so with UVCapacity 1 every
+            // quad reuses the same four; index 6 reads uv[2].
+            return uv[idx % uv.Length];
         }
         public Color32      GetColor(int idx)
         {

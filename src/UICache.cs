@@ -39,6 +39,9 @@ public sealed class UICache
                 defaultAnimState = animation[animation.clip.name];
             else
                 defaultAnimState = null;
+            texture = null;
+            label = null;
+            widget = null;
             sprite = gameObjectTarget.GetComponent<UISprite>();
             if (null != sprite)
             {

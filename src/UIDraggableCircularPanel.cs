@@ -148,7 +148,7 @@ public class UIDraggableCircularPanel : IgnoreTimeScale
     {
         get
         {
-            return ViewSize <= MaximumScrollBounds;
+            return 0 < MaximumScrollBounds;
         }
     }
     public UIPanel Panel { get; protected set; }
@@ -533,6 +533,11 @@ public class UIDraggableCircularPanel : IgnoreTimeScale
             }
         }
         Items = null;
+        if (null != ScrollBar)
+        {
+            ScrollBar.onChange -= OnScrollBar;
+            ScrollBar.onEnd -= OnScrollBarPressEnd;
+        }
     }
 
     public void SetFirstIndex(int idx, bool animation)
@@ -635,7 +640,7 @@ public class UIDraggableCircularPanel : IgnoreTimeScale
         {
             if (1 == ItemCount) return 0;
             {
-                if (0 > idx) return ItemCount + (idx % ItemCount);
+                if (0 > idx) return (ItemCount + (idx % ItemCount)) % ItemCount;
                 if (ItemCount <= idx) return idx % ItemCount;
             }
             return idx;

@@ -124,7 +124,7 @@ public class UIFrameAnimationGauge : MonoBehaviour
 				if(-1 == idx){
 					Debug.LogError("error:" + name);
 				}
-				Frames.Add(atlas.spriteList[idx]);
+				Frames.Add(-1 == idx ? null : atlas.spriteList[idx]);
 			}
 
 			if(IsAutoWidth){

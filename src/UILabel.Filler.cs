@@ -201,7 +201,7 @@ public partial class UILabel {
     public void MakePositionPerfect() {
         float adjustment = 1f;
         Vector3 ls = cachedTransform.localScale;
-        if (fontSize == Mathf.RoundToInt( ls.x / adjustment) &&  fontSize == Mathf.RoundToInt(ls.y / adjustment) && cachedTransform.localRotation == Quaternion.identity) {
+        if (1 == Mathf.RoundToInt( ls.x / adjustment) &&  1 == Mathf.RoundToInt(ls.y / adjustment) && cachedTransform.localRotation == Quaternion.identity) {
 
             // Actual printed dimensions
             Vector2 actual = actualSize;

@@ -127,8 +127,7 @@ public partial class UILabel {
                 if (!fits) {
                     // If it doesn't fit and we're allowed to resize then keep reducing the text size
                     if (automaticSizeReduction) {
-                        if (--potentialSize > 1) continue;
-                        break;
+                        if (potentialSize > 1) continue;
                     }
 
                     if (showLimitWidth && !mProcessedText.Equals(value)) {

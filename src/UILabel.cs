@@ -128,7 +128,7 @@ public partial class UILabel : UIWidget {
     public bool showLimitWidth { get { return mShowLimitWidth; } set { if (mShowLimitWidth != value) { mShowLimitWidth = value; shouldBeProcessed = true; } } }
 
     // Whether to replace symbols with a password field
-    public bool password { get { return mPassword; } set { if (mPassword != value) { mPassword = value; mMaxLineCount = 1; mEncoding = false; shouldBeProcessed = true; } } }
+    public bool password { get { return mPassword; } set { if (mPassword != value) { mPassword = value; if (value) { mMaxLineCount = 1; mEncoding = false; } shouldBeProcessed = true; } } }
 
     // Whether the last character is shown or a symbol when the password style is enabled
     public bool showLastPasswordChar { get { return mShowLastChar; } set { if (mShowLastChar != value) { mShowLastChar = value; shouldBeProcessed = true; } } }
@@ -326,7 +326,7 @@ public partial class UILabel : UIWidget {
         }
     }
 
-    bool keepCrisp { get { return trueTypeFont != null && keepCrispWhenShrunk != Crispness.Never && keepCrispWhenShrunk == Crispness.Always; } }
+    bool keepCrisp { get { return trueTypeFont != null && keepCrispWhenShrunk != Crispness.Never && (keepCrispWhenShrunk == Crispness.Always || (Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer)); } }
 
     Vector2 mCalculatedSize = Vector2.zero;
 
@@ -467,6 +467,7 @@ public partial class UILabel : UIWidget {
             mDynamicMat = null;
             mShader = null;
             mTexture = null;
+            if (null != mReference) mReference.Cancel();
             mReference = null;
             mLabel.mImageData = null;
             
@@ -479,6 +480,7 @@ public partial class UILabel : UIWidget {
             mLabel.material = null;
             mDynamicMat.mainTexture = mTexture = null;
 
+            if (null != mReference) mReference.Cancel();
             WWWFile.Location[] paths = WWWFile.Location.CreateNet(url, null);
             mReference = WWWFile.LoadFrom_File_or_Location(WWWFile.TYPE.Texture, file, url, paths, 0x10, WWWFile.ORDER.Solo, SetTextureDone);
         }

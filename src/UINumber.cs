@@ -5,7 +5,7 @@ public class UINumber : UnityEngine.MonoBehaviour
 {
 	public static uint CalcDigitCount(int value)
 	{
-		return (uint)(value == 0 ? 1 : (uint)(System.Math.Log10(value) + 1.0));
+		return (uint)(value == 0 ? 1 : (uint)(System.Math.Log10((uint)value) + 1.0));
 	}
 	public UnityEngine.GameObject gameObjectCache;
 	public UnityEngine.Transform transformCache;
@@ -99,7 +99,7 @@ public class UINumber : UnityEngine.MonoBehaviour
 		{
 			if (FillZero > ValueLength)
 			{
-				ZeroLength = FillZero - ValueLength;
+				ZeroLength = UnityEngine.Mathf.Min(FillZero, NumberSprites.Count) - ValueLength;
 			}
 			else
 			{
@@ -441,6 +441,8 @@ public class UINumber : UnityEngine.MonoBehaviour
 	
 	protected void CalculateBounds ()
 	{
+		if (0 == NumberSprites.Count)
+			return;
 		float	sizeW = NumberSprites [0].transform.localScale.x;
 		float	sizeH = NumberSprites [0].transform.localScale.y;
 

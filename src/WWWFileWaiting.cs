@@ -85,6 +85,7 @@ public class WWWFileWaiting
 	{
 		if( !this.IsUpdating_ ) {
 			this.DoneCount_ = 0 ;
+			this.Count_     = ( this.WaitList != null ) ? this.WaitList.Count : 0 ;
 			this.Progress_  = 0f ;
 
 			if( this.Count_ == 0 ) {

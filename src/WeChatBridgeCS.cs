@@ -21,7 +21,7 @@ public class WeChatBridgeCS {
         var deltaHeight = Mathf.CeilToInt((Screen.height - gameHeight) * 0.5f);
 
         var tex = new Texture2D(width, gameHeight, TextureFormat.RGB24, false);
-        tex.ReadPixels(new Rect(0, deltaHeight, width, height - deltaHeight), 0, 0);
+        tex.ReadPixels(new Rect(0, deltaHeight, width, gameHeight), 0, 0);
         tex.Apply();
 
         if (callback != null)

@@ -28,6 +28,14 @@ public class BuildTests : IDisposable
 		BroadcastTunnel<string, int>.RemoveAll("x", null);
 		BroadcastTunnel<string, int>.Notify("x", 4);
 		Assert.Equal(5, got.Count);
+		// A receiver may remove itself while it is notified; the others still hear it.
+		Action<int> once = null;
+		once = v => { got.Add("once" + v); BroadcastTunnel<string, int>.Remove("s", once); };
+		BroadcastTunnel<string, int>.Adds("s", new[] { once, a });
+		BroadcastTunnel<string, int>.Notify("s", 5);
+		BroadcastTunnel<string, int>.Notify("s", 6);
+		BroadcastTunnel<string, int>.RemoveAllByKey("s");
+		Assert.Equal(new[] { "once5", "a5", "a6" }, got.GetRange(5, 3));
 	}
 
 	[Fact]

@@ -110,7 +110,8 @@ public class NguiTests : IDisposable
 		var poly = go.AddComponent<UIBatchPolySprite>();
 		poly.Atlas = atlas;
 		poly.SpriteMaxCount = 1;
-		poly.QuadCapacity = 2;
+		poly.QuadCapacity = 3;
+		poly.UVCapacity = 2;
 		poly.SpriteNamePrefix = "x";
 		poly.SpriteNames = new[] { "gone" };
 		poly.UVSets = new[] { new UIBatchSprite.UVSet { Index = 0, xMinOffset = 4 } };
@@ -123,15 +124,17 @@ public class NguiTests : IDisposable
 		sorter.BeginUpdate();
 		poly.BeginUpdate();
 		var c = (UIBatchPolySprite.PolyCache)poly.RenderSprite(0);
-		c.count = 2;
-		for (int i = 0; i < 8; ++i) c.pos[i] = new Vector2(i, -i);
+		c.count = 3;
+		for (int i = 0; i < 12; ++i) c.pos[i] = new Vector2(i, -i);
 		c.uv[2] = new Vector2(0.5f, 0.5f);
+		c.uv[6] = new Vector2(0.25f, 0.75f);
 		poly.EndUpdate(sorter.UpdateRenderingOrder());
 		sorter.EndUpdate();
 		Host.Frame();
-		Assert.Equal(8, sorter.geometry.verts.size);
+		Assert.Equal(12, sorter.geometry.verts.size);
 		Assert.Equal(new Vector3(12, -7, 0), sorter.geometry.rtpVerts[7]);
-		Assert.Equal(new Vector2(0.5f, 0.5f), sorter.geometry.uvs[6]);
+		Assert.Equal(new Vector2(0.25f, 0.75f), sorter.geometry.uvs[6]);
+		Assert.Equal(new Vector2(0.5f, 0.5f), sorter.geometry.uvs[10]);
 	}
 
 	// Five items under a panel in a root that makes a pixel 1/320 of a world unit, with the UI camera.

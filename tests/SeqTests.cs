@@ -202,6 +202,10 @@ public unsafe class SeqTests
 		Assert.False(sequencer.ViewEvent(900, 100, false, -1));
 		Assert.Empty(sequencer.ViewEventList.ToArray());
 		Assert.True(sequencer.ViewEvent(900, 100, true, -1));
+		var linked = SeqSequencer.Link(sequencer.SeqId);
+		Assert.True(linked.ViewEvent(900, 100, true, -1));
+		Assert.Equal(new[] { 1 }, linked.ViewEventList.ToArray());
+		Assert.True(linked.Stop());
 		sequencer.Context.Close();
 	}
 }

@@ -79,7 +79,10 @@ public class UiHelpersTests : IDisposable
 		Assert.Same(sprite, cache.widget);
 		Assert.Same(anim["a"], cache.defaultAnimState);
 		var label = Add<UILabel>("l", null, Vector3.one);
-		Assert.Same(label, new UICache(label.gameObject).widget);
+		var reassigned = new UICache(label.gameObject);
+		Assert.Same(label, reassigned.widget);
+		reassigned.Assign(sprite.gameObject);
+		Assert.Null(reassigned.label);
 
 		cache.ChangeAnim("b");
 		Assert.Same(anim["b"], cache.defaultAnimState);
@@ -201,6 +204,11 @@ public class UiHelpersTests : IDisposable
 		label.automaticSizeReduction = true;
 		Assert.Equal("hello world", label.processedText);
 		Assert.Equal(44f, label.relativeSize.x);
+		label.text = "hello worl";	// fits at size 5, one step down at a time
+		Assert.Equal(50f, label.relativeSize.x);
+		label.text = new string('x', 80);	// fits at no size: sized at the smallest
+		Assert.Equal(50f, label.relativeSize.x);
+		Assert.Equal(2f, label.relativeSize.y);
 		label.automaticSizeReduction = false;
 		label.password = true;
 		label.showLastPasswordChar = true;

@@ -287,5 +287,22 @@ public class WWWFileTests : IDisposable
 		var unsaved = new GameObject("label3").AddComponent<UILabel>();
 		unsaved.text = "img?url=" + srv.Root + "2x2.png&file=";
 		Until(() => unsaved.mainTexture != null);
+		// Plain text or a newer image while the image still downloads: the download stops, nothing is saved.
+		int errors = 0;
+		Application.LogCallback onLog = (c, s, t) => { if (LogType.Exception == t) errors++; };
+		Application.logMessageReceived += onLog;
+		var changed = new GameObject("label4").AddComponent<UILabel>();
+		changed.text = "img?url=" + srv.Root + "slow/6x4.png&file=changed.png";
+		changed.text = "plain";
+		var swapped = new GameObject("label5").AddComponent<UILabel>();
+		swapped.text = "img?url=" + srv.Root + "slow/6x4.png&file=swapped.png";
+		swapped.text = "img?url=" + srv.Root + "2x2.png&file=newer.png";
+		Until(() => swapped.mainTexture != null);
+		srv.Gate.Set();
+		Settle();
+		Application.logMessageReceived -= onLog;
+		Assert.Equal(0, errors);
+		Assert.Equal(2, swapped.mainTexture.width);
+		Assert.False(File.Exists(Path.Combine(docs, "changed.png")) || File.Exists(Path.Combine(docs, "swapped.png")));
 	}
 }

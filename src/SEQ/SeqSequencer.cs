@@ -28,6 +28,7 @@ namespace SEQ
 
       var seq = new SeqSequencer() ;
       seq.SeqId = seqId ;
+      seq.ViewEventList = new System.Collections.Generic.FastValueArray<int>( 0 ) ;
 
       return seq ;
     }
