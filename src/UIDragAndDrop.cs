@@ -88,18 +88,18 @@ public class UIDragAndDrop : MonoBehaviour
 
         set
         {
-            var t = new Vector2(
+            var clamped = new Vector2(
                       Mathf.Clamp01(value.x)
                     , Mathf.Clamp01(value.y)
                 );
-            Vector2 nglocal_lossy_scale = this.Target.lossyScale;
-            var half = nglocal_lossy_scale * 0.5f;
-            var b = this.BoundsRect;
-            var c = new Vector2(
-                      this.UseX ? b.xMin + half.x + t.x * (b.width - nglocal_lossy_scale.x) : 0.0f
-                    , this.UseY ? b.yMin + half.y + t.y * (b.height - nglocal_lossy_scale.y) : 0.0f
+            Vector2 target_scale = this.Target.lossyScale;
+            var half = target_scale * 0.5f;
+            var bounds_rect = this.BoundsRect;
+            var center_pos = new Vector2(
+                      this.UseX ? bounds_rect.xMin + half.x + clamped.x * (bounds_rect.width - target_scale.x) : 0.0f
+                    , this.UseY ? bounds_rect.yMin + half.y + clamped.y * (bounds_rect.height - target_scale.y) : 0.0f
                 );
-            Vector2 pivot_pos = UIDragAndDrop.CenterPosToPivotPos(c, nglocal_lossy_scale, this.TargetPivot);
+            Vector2 pivot_pos = UIDragAndDrop.CenterPosToPivotPos(center_pos, target_scale, this.TargetPivot);
             var old_pos = this.Target.position;
             this.Target.position = new Vector3(
                       this.UseX ? pivot_pos.x : old_pos.x

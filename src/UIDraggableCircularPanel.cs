@@ -43,15 +43,15 @@ public class UIDraggableCircularPanel : IgnoreTimeScale
         }
         public bool isReallyChanged(bool force)
         {
-            bool b0 = force || oldIndex != target.index;
-            bool b1 = target.go && target.go.activeSelf;
-            return b1 && b0;
+            bool changed = force || oldIndex != target.index;
+            bool active = target.go && target.go.activeSelf;
+            return active && changed;
         }
         public bool isInvalidNow(bool force)
         {
-            bool b0 = force || oldIndex != target.index;
-            bool b1 = target.go && !target.go.activeSelf;
-            return b1 && b0;
+            bool changed = force || oldIndex != target.index;
+            bool inactive = target.go && !target.go.activeSelf;
+            return inactive && changed;
         }
         public static ChangeBuffer Allocate(int idx)
         {
@@ -171,19 +171,19 @@ public class UIDraggableCircularPanel : IgnoreTimeScale
         // 手動で取得してソートを行うように変更。
         if (runtime)
         {
-            FastArray<GameObject> tmp = new FastArray<GameObject>(size);
+            FastArray<GameObject> sortedChildren = new FastArray<GameObject>(size);
             int c;
             for (int i = 0; i < size; ++i)
             {
                 GameObject go = BasePositionTransfrom.GetChild(i).gameObject;
                 if (go && int.TryParse(go.name, out c))
-                    tmp.Add(go);
+                    sortedChildren.Add(go);
             }
-            tmp.Sort(NameSort);
+            sortedChildren.Sort(NameSort);
             Items = new FixedArray<Item>(size, size);
             for (int i = 0; i < size; ++i)
             {
-                GameObject go = tmp[i];
+                GameObject go = sortedChildren[i];
                 if (go)
                     go.name = i.ToString();
                 int offsetIdx = Value2Offset(i);
@@ -191,7 +191,7 @@ public class UIDraggableCircularPanel : IgnoreTimeScale
                     offsetIdx = CalcIndex(offsetIdx);
                 Items[i] = new Item(go, i, offsetIdx);
             }
-            tmp.Clear();
+            sortedChildren.Clear();
         }
         else
         {
@@ -212,7 +212,7 @@ public class UIDraggableCircularPanel : IgnoreTimeScale
 
     protected void SetupListAlgorithm()
     {
-        CurrentViewItemCount = (int)Mathf.Ceil((float)ViewSize / (float)ItemSize);
+        CurrentViewItemCount = (int)Mathf.Ceil((float)ViewSize / ItemSize);
         ResetSize();
 
         OldScrollPosition = CurrentScrollPosition = 0;
@@ -285,11 +285,10 @@ public class UIDraggableCircularPanel : IgnoreTimeScale
             {
                 case LIST_ALGORITHM.Limit:
                 case LIST_ALGORITHM.LimitSpring:
-                    float a = CurrentViewItemCount * ItemSize;
-                    if (a > ViewSize)
+                    float viewItemsSize = CurrentViewItemCount * ItemSize;
+                    if (viewItemsSize > ViewSize)
                     {
-                        float e = (a - ViewSize);
-                        MaximumScrollBounds += e;
+                        MaximumScrollBounds += viewItemsSize - ViewSize;
                     }
                     break;
             }
@@ -370,8 +369,7 @@ public class UIDraggableCircularPanel : IgnoreTimeScale
     protected virtual void UpdateItemIndexes(bool force)
     {
         // 先頭アイテムのインデックス(int)。
-        float fPos = CurrentScrollPosition;
-        int idx = CalcIndex(FloatToInt(fPos) / ItemSize);
+        int idx = CalcIndex(FloatToInt(CurrentScrollPosition) / ItemSize);
         int df = idx - CurrentFirstIndex;
         CurrentFirstIndex = idx;
 
@@ -609,13 +607,11 @@ public class UIDraggableCircularPanel : IgnoreTimeScale
                     float mx = MaximumScrollBounds + CurrentViewItemCount * ItemSize;
                     if (pos < mn)
                     {
-                        float m = mx + (pos % mx); // マイナスだから足して減らそうの設計に
-                        pos = m;
+                        pos = mx + (pos % mx); // マイナスだから足して減らそうの設計に
                     }
                     else if (pos > mx)
                     {
-                        float m = pos % mx;
-                        pos = m;
+                        pos = pos % mx;
                     }
                     break;
                 }
@@ -669,8 +665,7 @@ public class UIDraggableCircularPanel : IgnoreTimeScale
         NextFirstIndex = CalcIndex(nextIndex);
         if (false == IsPressed && DRAG_ALGORITHM.Page == DragAlgorithm)
         {
-            float fNextPagePos = DragMomentum;
-            fNextScrollPos = fCurScrollPos + fNextPagePos;
+            fNextScrollPos = fCurScrollPos + DragMomentum;
             nextIndex = FloatToInt(fNextScrollPos / ItemSize);
             PageIndex = CalcIndex(nextIndex);
         }
@@ -878,18 +873,18 @@ public class UIDraggableCircularPanel : IgnoreTimeScale
             offset = -offset;
             if (true == IsDragHold)
             {
-                float p = Screen.height >> 1;
-                Vector3 w = offset;
-                w.Scale(new Vector3(p, p, 1));
-                float v = w.magnitude;
-                if (v < DragHoldDistance)
+                float pixelsPerUnit = Screen.height >> 1;
+                Vector3 pixelOffset = offset;
+                pixelOffset.Scale(new Vector3(pixelsPerUnit, pixelsPerUnit, 1));
+                float pixelDistance = pixelOffset.magnitude;
+                if (pixelDistance < DragHoldDistance)
                 {
                     return;
                 }
                 else
                 {
                     IsDragHold = false;
-                    offset.x = (0 < w.x ? Mathf.Max(w.x - DragHoldDistance, 0) : Mathf.Min(w.x + DragHoldDistance, 0)) / p;
+                    offset.x = (0 < pixelOffset.x ? Mathf.Max(pixelOffset.x - DragHoldDistance, 0) : Mathf.Min(pixelOffset.x + DragHoldDistance, 0)) / pixelsPerUnit;
                 }
             }
             DragHitPos = currentPos;
@@ -930,11 +925,10 @@ public class UIDraggableCircularPanel : IgnoreTimeScale
     protected float CalcNextPagePos(float moveCount)
     {
         if (PageMoveLimit < 1.0f) PageMoveLimit = 1.0f;
-        float squ = Mathf.Abs(moveCount) < PageMoveLimit - 0.4f ? Mathf.Abs(moveCount) : PageMoveLimit - 0.4f;
-        squ = 0 > moveCount ? -squ : squ;
-        float vel = CurrentScrollPosition;
-        float direction = squ * ItemSize;
-        float dx = vel + direction;
+        float clampedMoveCount = Mathf.Abs(moveCount) < PageMoveLimit - 0.4f ? Mathf.Abs(moveCount) : PageMoveLimit - 0.4f;
+        clampedMoveCount = 0 > moveCount ? -clampedMoveCount : clampedMoveCount;
+        float moveDistance = clampedMoveCount * ItemSize;
+        float dx = CurrentScrollPosition + moveDistance;
         float newDx = FloatToInt((dx + ItemSizeHalf) / ItemSize) * ItemSize;
         newDx = CalcScrollBounds(newDx);
         return newDx;

@@ -29,9 +29,9 @@ public class UIRectCulling : UnityEngine.MonoBehaviour
 		{
 			UnityEngine.Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds ( panel.cachedTransform, widgets.ToArray(), 0, widgets.Count ) ;
 			
-			UnityEngine.Vector2 tl = bounds.min;
-			UnityEngine.Vector2 br = bounds.max;
-			this.rect = UnityEngine.Rect.MinMaxRect( tl.x, tl.y, br.x, br.y );
+			UnityEngine.Vector2 min = bounds.min;
+			UnityEngine.Vector2 max = bounds.max;
+			this.rect = UnityEngine.Rect.MinMaxRect( min.x, min.y, max.x, max.y );
 		}
 		
 		public void Update( UnityEngine.Rect area )
