@@ -44,7 +44,7 @@ public class   UIBadge : MonoBehaviour
         } 
         get
         {
-            return (uint) (gameObject.activeSelf ? (((null != Number) && Number.gameObject.activeSelf) ? Number.Value : 0) : 0);
+            return (gameObject.activeSelf ? (((null != Number) && Number.gameObject.activeSelf) ? Number.Value : 0) : 0);
         }
     }
 
@@ -72,9 +72,9 @@ public class   UIBadge : MonoBehaviour
                     // Needed width is the label's scaled size plus the horizontal offset between
                     // Bg and Label, scaled by NGUIPosition.ManualHalfW, plus one unit of margin.
                     float   minWidth        = Label.relativeSize.x * Label.cachedTransform.localScale.x;
-                    float   u               = ((Bg.transform.position.x - Label.transform.position.x) * NGUIPosition.ManualHalfW);
+                    float   labelOffset     = ((Bg.transform.position.x - Label.transform.position.x) * NGUIPosition.ManualHalfW);
 
-                    minWidth                += u + 1f;
+                    minWidth                += labelOffset + 1f;
                     float   minAddWidth     = StartWidth + AddWidth;
 
                     // The width never falls below StartWidth + AddWidth, the same width a

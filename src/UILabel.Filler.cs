@@ -57,7 +57,7 @@ public partial class UILabel {
             ttf = trueTypeFont;
         }
 
-        bool resizeTexture = ttf != null || mFenmevanFont != null ? true : false;
+        bool resizeTexture = ttf != null || mFenmevanFont != null;
         Vector2 size = actualSize;
 
         NGUIText.fontSize = mPrintedSize;

@@ -5,7 +5,7 @@ public class UINumber : UnityEngine.MonoBehaviour
 {
 	public static uint CalcDigitCount(int value)
 	{
-		return (uint)(value == 0 ? 1 : (uint)(System.Math.Log10((uint)value) + 1.0));
+		return value == 0 ? 1 : (uint)(System.Math.Log10((uint)value) + 1.0);
 	}
 	public UnityEngine.GameObject gameObjectCache;
 	public UnityEngine.Transform transformCache;
@@ -70,7 +70,7 @@ public class UINumber : UnityEngine.MonoBehaviour
 		{
 			ValueLength = NumberSprites.Count;
 
-			ValueBuff = (uint)0;
+			ValueBuff = 0;
 			
 			for (int i = 0; i < NumberSprites.Count; i++)
 			{
@@ -224,7 +224,7 @@ public class UINumber : UnityEngine.MonoBehaviour
 		int offDigit = NumberSprites.Count - Length;
 		
 		// ゼロ埋めは入らない。
-		float restW = (float)offDigit * BoundsNumber.width;
+		float restW = offDigit * BoundsNumber.width;
 		
 		
 		float halfW = BoundsNumber.width * 0.5f;
@@ -303,7 +303,7 @@ public class UINumber : UnityEngine.MonoBehaviour
 		{
 			InitCache ();
 
-			UICache		wkGObj;
+			UICache		sign;
 			UICache		pivot;
 			UnityEngine.Transform	pivotTrans;
 			UnityEngine.Transform	signTrans;
@@ -313,20 +313,20 @@ public class UINumber : UnityEngine.MonoBehaviour
 			float offX;
 			for(int i = 0, cnt = Signs.Length; i < cnt; ++i)
 			{
-				wkGObj = Signs[i];
+				sign = Signs[i];
 
 				if(i != SelectedSign )
 				{
-					wkGObj.gameObject.SetActive (false);
+					sign.gameObject.SetActive (false);
 				}
 				else
 				{
 					// アクティベート
-					wkGObj.gameObject.SetActive (true);
+					sign.gameObject.SetActive (true);
 
 					pivot = NumberSprites[this.Length - 1];
 					pivotTrans = pivot.transform;
-					signTrans = wkGObj.transform;
+					signTrans = sign.transform;
 
 					startPos = signTrans.localPosition;
 
@@ -411,7 +411,7 @@ public class UINumber : UnityEngine.MonoBehaviour
 
 		}
 
-		NumberSprites.Sort(new System.Comparison<UICache>(SortSprite));
+		NumberSprites.Sort(SortSprite);
 
 		for (int i = 0; i < Commas.Length; i++)
 		{
@@ -450,7 +450,7 @@ public class UINumber : UnityEngine.MonoBehaviour
 		float	halfH = sizeH * 0.5f;
 
 		// NGUIはすべてプレハブに作って複製する前提らしいので、最初の奴だけ取ればいいです
-		UnityEngine.Vector3		barPos = NumberSprites [NumberSprites.Count - 1].transform.localPosition;
+		UnityEngine.Vector3		endPos = NumberSprites [NumberSprites.Count - 1].transform.localPosition;
 		UnityEngine.Vector3		startPos = NumberSprites [0].transform.localPosition;
 
 		BoundsNumber.xMin = -halfW;
@@ -459,10 +459,10 @@ public class UINumber : UnityEngine.MonoBehaviour
 		BoundsNumber.yMax = -halfH;
 
 		Bounds = BoundsNumber;
-		Bounds.xMin += barPos.x;
+		Bounds.xMin += endPos.x;
 		Bounds.xMax += startPos.x;
-		Bounds.yMin += barPos.y;
-		Bounds.yMax += barPos.y;
+		Bounds.yMin += endPos.y;
+		Bounds.yMax += endPos.y;
 
 		if (ManualPosLeft != float.MaxValue)
 			Bounds.xMin = ManualPosLeft;
