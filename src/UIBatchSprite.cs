@@ -151,32 +151,32 @@ public class UIBatchSprite : MonoBehaviour
 
     public static Vector2 CalcPivotOffset(UIWidget.Pivot pivot)
     {
-        var offsetedLeftBottom = Vector2.zero;
+        var offsetedLeftTop = Vector2.zero;
         if (pivot == UIWidget.Pivot.Top ||
             pivot == UIWidget.Pivot.Center ||
             pivot == UIWidget.Pivot.Bottom)
         {
-            offsetedLeftBottom.x = -0.5f;
+            offsetedLeftTop.x = -0.5f;
         }
         else if (pivot == UIWidget.Pivot.TopRight ||
             pivot == UIWidget.Pivot.Right ||
             pivot == UIWidget.Pivot.BottomRight)
         {
-            offsetedLeftBottom.x = -1.0f;
+            offsetedLeftTop.x = -1.0f;
         }
         if (pivot == UIWidget.Pivot.Left ||
             pivot == UIWidget.Pivot.Center ||
             pivot == UIWidget.Pivot.Right)
         {
-            offsetedLeftBottom.y = +0.5f;
+            offsetedLeftTop.y = +0.5f;
         }
         else if (pivot == UIWidget.Pivot.BottomLeft ||
             pivot == UIWidget.Pivot.Bottom ||
             pivot == UIWidget.Pivot.BottomRight)
         {
-            offsetedLeftBottom.y = +1.0f;
+            offsetedLeftTop.y = +1.0f;
         }
-        return offsetedLeftBottom;
+        return offsetedLeftTop;
     }
 
     /// <summary>
@@ -232,12 +232,12 @@ public class UIBatchSprite : MonoBehaviour
         }
         public void UpdatePosition(float x, float y, float w, float h, UIWidget.Pivot pivot)
         {
-            var offsetedLeftBottom = UIBatchSprite.CalcPivotOffset(pivot);
-            offsetedLeftBottom.x *= w;
-            offsetedLeftBottom.y *= h;
+            var offsetedLeftTop = UIBatchSprite.CalcPivotOffset(pivot);
+            offsetedLeftTop.x *= w;
+            offsetedLeftTop.y *= h;
 
-            x += offsetedLeftBottom.x;
-            y += offsetedLeftBottom.y;
+            x += offsetedLeftTop.x;
+            y += offsetedLeftTop.y;
 
             this.pos[0].x = x + w; this.pos[0].y = y;
             this.pos[1].x = x + w; this.pos[1].y = y - h;
@@ -260,12 +260,12 @@ public class UIBatchSprite : MonoBehaviour
         }
         public void UpdatePositionAndRotation(float x, float y, float w, float h, UIWidget.Pivot pivot, Quaternion localRotation)
         {
-            var offsetedLeftBottom = UIBatchSprite.CalcPivotOffset(pivot);
+            var offsetedLeftTop = UIBatchSprite.CalcPivotOffset(pivot);
 
-            this.pos[0].x = (1f + offsetedLeftBottom.x) * w; this.pos[0].y = (0f + offsetedLeftBottom.y) * h;
-            this.pos[1].x = (1f + offsetedLeftBottom.x) * w; this.pos[1].y = (-1f + offsetedLeftBottom.y) * h;
-            this.pos[2].x = (0f + offsetedLeftBottom.x) * w; this.pos[2].y = (-1f + offsetedLeftBottom.y) * h;
-            this.pos[3].x = (0f + offsetedLeftBottom.x) * w; this.pos[3].y = (0f + offsetedLeftBottom.y) * h;
+            this.pos[0].x = (1f + offsetedLeftTop.x) * w; this.pos[0].y = (0f + offsetedLeftTop.y) * h;
+            this.pos[1].x = (1f + offsetedLeftTop.x) * w; this.pos[1].y = (-1f + offsetedLeftTop.y) * h;
+            this.pos[2].x = (0f + offsetedLeftTop.x) * w; this.pos[2].y = (-1f + offsetedLeftTop.y) * h;
+            this.pos[3].x = (0f + offsetedLeftTop.x) * w; this.pos[3].y = (0f + offsetedLeftTop.y) * h;
 
             // rotate
             this.pos[0] = localRotation * this.pos[0];

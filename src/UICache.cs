@@ -19,13 +19,13 @@ public sealed class UICache
 
     public UICache(GameObject gameObjectTarget)
     {
-        Rebuild(gameObjectTarget, null != gameObjectTarget ? gameObjectTarget.activeSelf : false);
+        Rebuild(gameObjectTarget, null != gameObjectTarget && gameObjectTarget.activeSelf);
     }
 
     public UICache(Transform transformTarget)
     {
         var gameObjectTarget = null != transformTarget ? transformTarget.gameObject : null;
-        Rebuild(gameObjectTarget, null != gameObjectTarget ? gameObjectTarget.activeSelf : false);
+        Rebuild(gameObjectTarget, null != gameObjectTarget && gameObjectTarget.activeSelf);
     }
 
     public void Assign(GameObject gameObjectTarget)

@@ -79,7 +79,7 @@ public class UISpriteColor : UnityEngine.MonoBehaviour
 		if ( !this.enabled || !this.gameObject.activeInHierarchy)
 			return;
 		
-		if ( null == this.Widget && null == this.Widget )
+		if ( null == this.Widget )
 			return;
 		
 		UnityEngine.Color	nowColor = this.FinalColor;
