@@ -15,7 +15,6 @@ public class WeChatBridgeCS {
         yield return new WaitForEndOfFrame();
 
         var width = Screen.width;
-        var height = Screen.height;
 
         var gameHeight = Screen.width * 9 / 16;
         var deltaHeight = Mathf.CeilToInt((Screen.height - gameHeight) * 0.5f);

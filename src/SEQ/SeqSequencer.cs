@@ -26,11 +26,11 @@ namespace SEQ
     {
       if( 0 > seqId )	return null ;
 
-      var seq = new SeqSequencer() ;
-      seq.SeqId = seqId ;
-      seq.ViewEventList = new System.Collections.Generic.FastValueArray<int>( 0 ) ;
+      var sequencer = new SeqSequencer() ;
+      sequencer.SeqId = seqId ;
+      sequencer.ViewEventList = new System.Collections.Generic.FastValueArray<int>( 0 ) ;
 
-      return seq ;
+      return sequencer ;
     }
 
 
@@ -142,7 +142,7 @@ namespace SEQ
       set {
         float	sec ;
         int		tick ;
-        sec  = (float)value * 0.001f ;
+        sec  = value * 0.001f ;
         tick = Context.SecToTick( sec ) ;
         if( 0 <= tick ) {
           seq.seq_sequencer_seek( SeqId, tick ) ;
