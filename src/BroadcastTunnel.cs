@@ -66,7 +66,7 @@ public static class BroadcastTunnel<K, V>
 			return false;
 		}
 
-		bool b = list.Remove(value);
+		bool removed = list.Remove(value);
 		if (list.Count == 0)
 		{
 			Map.Remove(key);
@@ -75,7 +75,7 @@ public static class BroadcastTunnel<K, V>
 				Map = null;
 			}
 		}
-		return b;
+		return removed;
 	}
 
 	public static bool RemoveAllByKey(K key)
@@ -85,12 +85,12 @@ public static class BroadcastTunnel<K, V>
 			return false;
 		}
 
-		bool b = Map.Remove(key);
+		bool removed = Map.Remove(key);
 		if (Map.Count == 0)
 		{
 			Map = null;
 		}
-		return b;
+		return removed;
 	}
 
 	public static void RemoveAll(K key, Action<V>[] values)

@@ -27,16 +27,16 @@ public class CancellableSignal
 			return false;
 		}
 
-		bool b = false;
+		bool canceled = false;
 		if (signal.IsCancel)
 		{
-			b = true;
+			canceled = true;
 		}
 		else if (signal.Func != null)
 		{
-			b = signal.Func.Invoke();
+			canceled = signal.Func.Invoke();
 		}
-		return b;
+		return canceled;
 	}
 
 	public static void Cancel(CancellableSignal signal)

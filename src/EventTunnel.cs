@@ -7,10 +7,10 @@ public static class EventTunnel<K, V>
 
 	public static void Send(K key, V param)
 	{
-		Action<V> a;
-		if (Map != null && Map.TryGetValue(key, out a))
+		Action<V> receiver;
+		if (Map != null && Map.TryGetValue(key, out receiver))
 		{
-			a(param);
+			receiver(param);
 		}
 	}
 
@@ -30,12 +30,12 @@ public static class EventTunnel<K, V>
 			return false;
 		}
 
-		bool b = Map.Remove(key);
+		bool removed = Map.Remove(key);
 		if (Map.Count == 0)
 		{
 			Map = null;
 		}
-		return b;
+		return removed;
 	}
 
 	public static void UnregistAll(K key, Action<object>[] values)

@@ -23,8 +23,7 @@ public static class UnityPath
 					AndroidJavaClass environment = new AndroidJavaClass("android.os.Environment");
 					string type = environment.GetStatic<string>("DIRECTORY_DOWNLOADS");
 					AndroidJavaObject javaObject = environment.CallStatic<AndroidJavaObject>("getExternalStoragePublicDirectory", new object[] { type });
-					string path = javaObject.Call<string>("getPath", new object[] { });
-					_PublicDownloadsPath = path;
+					_PublicDownloadsPath = javaObject.Call<string>("getPath", new object[] { });
 				}
 			}
 			catch (Exception)

@@ -144,7 +144,7 @@ public class WWWFileWaiting
 
 			sum += this.DoneCount_ ;
 
-			this.Progress_ = sum / ( float )this.Count_ ;
+			this.Progress_ = sum / this.Count_ ;
 
 			yield return wfef ;
 		}
